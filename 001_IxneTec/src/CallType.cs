@@ -1,0 +1,9 @@
+using System;
+
+namespace IxneTec {
+	[Serializable]
+	public enum CallType {
+		Absolute,
+		Long
+	}
+}

@@ -1,0 +1,14 @@
+using System.Xml.Serialization;
+
+namespace BelteLor
+{
+    /// <summary>
+    /// Kind of adapter used to reach the chip.
+    /// </summary>
+    public enum ProgrammerType
+    {
+        USB,
+        Parallel,
+        FTDI
+    }
+}
