@@ -7,7 +7,7 @@ namespace BelteLor
     /// </summary>
     public enum ProgrammerType
     {
-        USB,
+        EvvefenUsb,
         Parallel,
         FTDI
     }
