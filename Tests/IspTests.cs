@@ -39,13 +39,18 @@ namespace Tests
         [InlineData(ProgrammerType.EvvefenUsb)]
         [InlineData(ProgrammerType.FTDI)]
         [InlineData(ProgrammerType.Parallel)]
-        public void Rtd2120ProgramsBothBanks(ProgrammerType type)
+        public void Rtd2120ProgramsBothBanksAndCountsEveryBlock(ProgrammerType type)
         {
             using (II2CInterface i2c = Target.Open(type))
             {
                 RTD2120 isp = new RTD2120(i2c);
+                Dictionary<int, int> lastBlock = new Dictionary<int, int>();
+                isp.OnCompletedBlock += (sender, block, of, write) => lastBlock[of] = block;
+
                 // Success means that the chip's CRC of each bank matched.
                 Assert.Null(Target.Run(isp, () => isp.Program(Target.Image(64 * 1024, 2), Target.Image(32 * 1024, 3))));
+                Assert.Equal(256, lastBlock[256]);
+                Assert.Equal(128, lastBlock[128]);
             }
         }
 

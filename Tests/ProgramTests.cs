@@ -101,6 +101,30 @@ namespace Tests
         }
 
         [Fact]
+        public void OpeningAnRtd2660SetLoadsItAndProgramReloadsItsFile()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string set = Path.Combine(folder, "panel.xml");
+            File.WriteAllText(set, "<RTDIspSet><Device>RTD2660</Device><Bank0Image><FileName>panel.bin</FileName></Bank0Image></RTDIspSet>");
+            File.WriteAllBytes(Path.Combine(folder, "panel.bin"), Target.Image(1024, 4));
+            byte[] changed = Target.Image(1024, 5);
+            using (EVVEFENForm form = ShowMainWindow(true))
+            {
+                Target.Call(form, "LoadXml", set);
+                Assert.Equal("Bank 0: panel.bin", Target.Control<Label>(form, "lblBlock0").Text);
+
+                File.WriteAllBytes(Path.Combine(folder, "panel.bin"), changed);
+                Assert.Contains("Info: Success", ProgramTarget(form));
+            }
+            string flash = Path.Combine(folder, "flash.bin");
+            RTD2660 isp = new RTD2660(Target.Open(ProgrammerType.Parallel));
+            Assert.Null(Target.Run(isp, () => isp.Read(flash)));
+            Assert.Equal(changed, File.ReadAllBytes(flash).Take(1024));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void ProgramStopsWhenTheImageIsLargerThanTheFlash()
         {
             string image = Path.GetTempFileName();

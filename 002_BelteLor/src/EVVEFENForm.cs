@@ -673,7 +673,8 @@ namespace BelteLor
 
             // Populate firmware file names
             _bank0Path = Path.Combine(_set.SetDirectory, _set.Bank0Filename);
-            _bank1Path = Path.Combine(_set.SetDirectory, _set.Bank1Filename);
+            if (_set.Bank1Filename != null)
+                _bank1Path = Path.Combine(_set.SetDirectory, _set.Bank1Filename);
         }
         #endregion
 

@@ -260,8 +260,7 @@ namespace BelteLor.ISP
                     RtdWriteRegisters(RTD_ISP_DATA, s);
                     RtdStatusWait(RTD_STATUS, RTD_STATUS_WRCTL, 0);
                     count += 256;
-                    // Reports i, not i + 1, so progress counts from zero unlike the RTD2660.
-                    CompletedBlock(i, blocks, true);
+                    CompletedBlock(i + 1, blocks, true);
                 }
             }
             // Counts only bytes actually written; all-0xFF blocks are skipped and rely on the
