@@ -368,12 +368,12 @@ namespace BelteLor
             }
 
             Log(false, "Attempting program...");
+            // The flag is set before Program starts the work, so that the worker's memory device
+            // check sees it. From here on, CheckProgrammer does nothing and the controls stay
+            // locked until a complete or error event arrives.
+            _operationInProgress = true;
             // Bank 1 can be null for RTD2660
             _rIsp.Program(_set.Bank0Image, _set.Bank1Image);
-            // The flag is set after Program returns, because Program only starts the work. From
-            // here on, CheckProgrammer does nothing and the controls stay locked until a complete
-            // or error event arrives.
-            _operationInProgress = true;
             UpdateControls();
         }
 
