@@ -106,6 +106,22 @@ namespace Tests
         }
 
         [Fact]
+        public void SetWithoutABank1SavesAndSavesAs()
+        {
+            byte[] bank0 = Target.Image(1024, 10);
+            EVVEFENSet set = new EVVEFENSet();
+            set.LoadXml(WriteSet("panel", "RTD2660", 0, bank0, null));
+            set.SaveXml();
+            set.SaveXmlAs(PathOf("foo.xml"));
+            Assert.False(File.Exists(PathOf("foo.bn1")));
+
+            EVVEFENSet again = new EVVEFENSet();
+            again.LoadXml(PathOf("foo.xml"));
+            Assert.Equal(bank0, again.Bank0Image);
+            Assert.Null(again.Bank1Filename);
+        }
+
+        [Fact]
         public void BankLoadErrorsComeOutAsTheirMessages()
         {
             File.WriteAllBytes(PathOf("short.bn0"), new byte[1024]);

@@ -935,7 +935,7 @@ namespace IxneTec
 				return true;
 
 			// LCALL, opcode 0x12 followed by 16 bit address
-			if ((input[offset] & 0x1f) == 0x12)
+			if (input[offset] == 0x12)
 				return true;
 
 			return false;

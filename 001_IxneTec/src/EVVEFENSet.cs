@@ -94,7 +94,7 @@ namespace IxneTec {
 			// Only RTD2120 enforces an exact 65536-byte bank 0; other devices accept any length.
 			if (_set.Device == Device.RTD2120 && fi.Length != 64 * 1024)
 				throw new Exception("File is wrong length (should be 65536 bytes)");
-			using (BinaryReader br = new BinaryReader(File.Open(fileName, FileMode.Open))) {
+			using (BinaryReader br = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read))) {
 				// The cast to int limits a readable file to int.MaxValue bytes.
 				_bank0Image = br.ReadBytes((int)fi.Length);
 				Bank0Filename = Path.GetFileName(fileName);
@@ -110,7 +110,7 @@ namespace IxneTec {
 				throw new Exception("No such file");
 			if (fi.Length != 32 * 1024)
 				throw new Exception("File is wrong length (should be 32768 bytes)");
-			using (BinaryReader br = new BinaryReader(File.Open(fileName, FileMode.Open))) {
+			using (BinaryReader br = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read))) {
 				_bank1Image = br.ReadBytes(32 * 1024);
 				Bank1Filename = Path.GetFileName(fileName);
 			}
@@ -118,9 +118,9 @@ namespace IxneTec {
 
 		public void LoadXml(string fileName) {
 			XmlSerializer serializer = new XmlSerializer(typeof(RTDIspSet));
-			StreamReader reader = new StreamReader(fileName);
-			_set = (RTDIspSet)serializer.Deserialize(reader);
-			reader.Close();
+			using (StreamReader reader = new StreamReader(fileName)) {
+				_set = (RTDIspSet)serializer.Deserialize(reader);
+			}
 			string path = Path.GetDirectoryName(fileName);
 			FileInfo fi = new FileInfo(fileName);
 			if (!fi.Exists)
@@ -143,7 +143,8 @@ namespace IxneTec {
 			UpdateSet();
 			string setPath = Path.Combine(SetDirectory, SetFilename);
 			string bank0 = Path.Combine(SetDirectory, Bank0Filename);
-			string bank1 = Path.Combine(SetDirectory, Bank1Filename);
+			// A set without a bank 1 file, such as an RTD2660 set, has no bank 1 path.
+			string bank1 = Bank1Filename == null ? null : Path.Combine(SetDirectory, Bank1Filename);
 			SaveXml(setPath, bank0, bank1);
 		}
 
@@ -159,7 +160,9 @@ namespace IxneTec {
 
 		private void SaveXml(string fileName, string bank0Path, string bank1Path) {
 			_set.Bank0Image.FileName = Path.GetFileName(bank0Path);
-			_set.Bank1Image.FileName = Path.GetFileName(bank1Path);
+			// Bank 1 is named and written only when the set holds a bank 1 image.
+			if (_bank1Image != null)
+				_set.Bank1Image.FileName = Path.GetFileName(bank1Path);
 			//Write the xml to an xmldocument with indenting
 			XmlDocument doc = new XmlDocument();
 			XmlSerializer serializer = new XmlSerializer(_set.GetType());
@@ -172,11 +175,13 @@ namespace IxneTec {
 				ms.Close();
 			}
 			File.WriteAllBytes(bank0Path, _bank0Image); //Bank 0
-			File.WriteAllBytes(bank1Path, _bank1Image); //Bank 1
+			if (_bank1Image != null)
+				File.WriteAllBytes(bank1Path, _bank1Image); //Bank 1
 			SetDirectory = Path.GetDirectoryName(fileName);
 			SetFilename = Path.GetFileName(fileName);
 			Bank0Filename = Path.GetFileName(bank0Path);
-			Bank1Filename = Path.GetFileName(bank1Path);
+			if (_bank1Image != null)
+				Bank1Filename = Path.GetFileName(bank1Path);
 		}
 
 		private void UpdateSet() {
