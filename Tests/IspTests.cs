@@ -82,6 +82,18 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void FtdiReopensItsChannelAfterDispose()
+        {
+            using (II2CInterface i2c = Target.Open(ProgrammerType.FTDI))
+            {
+                i2c.Dispose();
+                RTD2660 isp = new RTD2660(i2c);
+                isp.Reset();
+                Assert.Equal("MX25L4005", isp.MemDevice.Type);
+            }
+        }
+
         [Theory]
         [InlineData(ProgrammerType.EvvefenUsb)]
         [InlineData(ProgrammerType.FTDI)]

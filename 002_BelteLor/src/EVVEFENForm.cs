@@ -16,7 +16,7 @@ namespace BelteLor
         private EVVEFENIsp _rIsp;
         private EVVEFENSet _set;
         private int _logLines = 0;
-        private bool _operationInProgress = false;
+        private volatile bool _operationInProgress = false;
         private string _bank0Path;
         private string _bank1Path;
 
@@ -98,15 +98,19 @@ namespace BelteLor
                     CyUSBDevice init = _usbDevices[0x04B4, 0xDE01] as CyUSBDevice;
                     if (init != null)
                     {
-                        // Correct device, now connect to the hardware
+                        // Correct device, now connect to the hardware. The interface it replaces is
+                        // released.
+                        if (_i2cInt != null) _i2cInt.Dispose();
                         _i2cInt = new ROVAUSBInterface(init);
                         InitialiseProgrammer();
                         Log(false, String.Format("Running EVVEFEN USB-TOOLS programmer found (USB {0:X4}:{1:X4})", 0x04B4, 0xDE01));
                     }
                     // _rIsp is cleared only when neither ID is present, so the buttons grey out
-                    // once the dongle is unplugged.
+                    // once the dongle is unplugged. Its interface is released with it.
                     if (uninit == null && init == null)
                     {
+                        if (_i2cInt != null) _i2cInt.Dispose();
+                        _i2cInt = null;
                         _rIsp = null;
                         Log(false, "No devices connected");
                         UpdateControls();
@@ -179,11 +183,12 @@ namespace BelteLor
 
                     ushort baseAddr = Configuration.ParallelBaseAddress;
                     uint speed = Configuration.ParallelSpeed;
-                    // A new parallel interface is built on every call. Init() returning false
-                    // means the driver did not load.
+                    // A new parallel interface is built on every call and replaces the one before.
+                    // Init() returning false means the driver did not load.
                     ParallelInterface p = new ParallelInterface(baseAddr, speed);
                     if (p.Init())
                     {
+                        if (_i2cInt != null) _i2cInt.Dispose();
                         _i2cInt = p;
                         InitialiseProgrammer();
                         // Speed is a zero-based step shown as a percentage: (speed + 1) * 10, so 0
@@ -192,6 +197,7 @@ namespace BelteLor
                     }
                     else
                     {
+                        p.Dispose();
                         _rIsp = null;
                         Log(true, "Failed to load driver for parallel programmer");
                         UpdateControls();
@@ -665,11 +671,11 @@ namespace BelteLor
         private void LoadXml(string fileName)
         {
             // The set file decides the chip type. SetDevice below brings the radio buttons and
-            // controls in line with it.
+            // controls in line with it; the group is locked after it, as SetDevice enables it.
             _set.LoadXml(fileName);
 
-            grpDevice.Enabled = false;
             SetDevice(_set.Device);
+            grpDevice.Enabled = false;
 
             // Populate firmware file names
             _bank0Path = Path.Combine(_set.SetDirectory, _set.Bank0Filename);

@@ -108,8 +108,8 @@ namespace BelteLor.ISP
         public void Abort()
         {
             _abort = true;
-            // Throws if no operation was ever started, because _operationThread is still null.
-            _operationThread.Join();
+            // With no operation ever started there is no thread to wait for.
+            if (_operationThread != null) _operationThread.Join();
         }
 
         private void ProgramThread()

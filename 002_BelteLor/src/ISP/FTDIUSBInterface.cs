@@ -437,9 +437,10 @@ namespace BelteLor.ISP
 			ftStatus = I2C_InitChannel( _ftHandle, ref config );
 			switch( ftStatus )
 			{
-				// Not-opened leaves the handle in place and falls through to the throw below.
+				// Not-opened releases the handle too, then falls through to the throw below.
 				case FtResult.FT_DEVICE_NOT_OPENED:
 					{
+						Dispose();
 						break;
 					}
 				case FtResult.FT_OK:
@@ -476,9 +477,8 @@ namespace BelteLor.ISP
 			{
 				I2C_CloseChannel( _ftHandle );
 			}
+			// The location and clock stay, so that Read and Write can reopen the channel.
 			_ftHandle = IntPtr.Zero;
-			_locationId = 0;
-			_clockSpeed = 0;
 		}
 
 		public Boolean Ping()
