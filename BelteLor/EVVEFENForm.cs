@@ -157,7 +157,7 @@ namespace BelteLor
                             // ClockSpeed is in Hz, so 400000 is logged as 400KHz.
                             Log(false, String.Format("Using FTDI USB programmer {0} with clockspeed {1}KHz", ftdi.DescriptiveName, ftdi.ClockSpeed / 1000.0));
                         }
-                        catch (Exception selse)
+                        catch (Exception ex)
                         {
                             // The constructor may succeed while InitialiseProgrammer throws.
                             // Dispose the half-set-up interface so the next call starts clean
@@ -167,7 +167,7 @@ namespace BelteLor
                                 _i2cInt.Dispose();
                                 _i2cInt = null;
                             }
-                            Log(true, selse.ToString());
+                            Log(true, ex.ToString());
                         }
                     }
                 }

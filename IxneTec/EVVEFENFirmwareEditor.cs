@@ -758,7 +758,7 @@ namespace IxneTec
 		// Pattern to search [CALL][MOV R5,#][MOV R4,#][MOV R7,#][CALL]
 		private bool FindAutoAdjustPopupCode()
 		{
-			int[] a11OldStyle = new int[]
+			int[] autoAdjustCode = new int[]
 			{
 				-2,
 				0x7D, -1,		//MOV R5
@@ -773,7 +773,7 @@ namespace IxneTec
 			List<int> matches = new List<int>();
 			while (true)
 			{
-				int curr = GetPatternOffset(_file, a11OldStyle, currentStart, out found);
+				int curr = GetPatternOffset(_file, autoAdjustCode, currentStart, out found);
 
 				// This will stop when none are found or there are no more bytes to search
 				if (curr < 0)
@@ -787,7 +787,7 @@ namespace IxneTec
 			}
 
 			int autoAdjustCodeOffset = -1;
-			int found0;
+			int callOffset;
 			int matchedPatterns = 0;
 
 			foreach (int curr in matches.Distinct())
@@ -797,13 +797,13 @@ namespace IxneTec
 				{
 					// Three bytes back from the pattern end is where the trailing call begins, as
 					// ACALL or LCALL.
-					int instrOffset = Get8051CallAddr(_file, curr - 3, out found0).First();
-					if (instrOffset >= 0)
+					int calledAddr = Get8051CallAddr(_file, curr - 3, out callOffset).First();
+					if (calledAddr >= 0)
 					{
 						// Called code starts with MOV R6 or has 0x01 as second byte
-						if (_file[instrOffset] == 0x7e || _file[instrOffset + 1] == 0x01)
+						if (_file[calledAddr] == 0x7e || _file[calledAddr + 1] == 0x01)
 						{
-							autoAdjustCodeOffset = found0;
+							autoAdjustCodeOffset = callOffset;
 							matchedPatterns++;
 						}
 					}
@@ -869,16 +869,16 @@ namespace IxneTec
 			if ((input[inputOffset] & 0x1f) == 0x11)
 			{
 				instructionOffset = inputOffset;
-				int _110_ = (input[inputOffset] & 0xe0);
-				byte _XXXXXXXX_ = input[inputOffset + 1];
+				int highBits = (input[inputOffset] & 0xe0);
+				byte lowByte = input[inputOffset + 1];
 
 				// Truncate inputOffset to 2k alignment
 				int offsetAlign = (inputOffset & ~0x7ff);
 
 				// Example: opcode 0x71 at 0x1234 gives page bits 0x60 << 3 = 0x300, plus 0x20
 				// gives 0x320, plus 0x1000 gives 0x1320.
-				int _pageAddr = (_110_ << 3) | (_XXXXXXXX_);
-				addr = (ushort)(offsetAlign + _pageAddr);
+				int pageAddr = (highBits << 3) | (lowByte);
+				addr = (ushort)(offsetAlign + pageAddr);
 				ret.Add(addr);
 			}
 
@@ -887,14 +887,14 @@ namespace IxneTec
 			{
 				inputOffset++;
 				instructionOffset = inputOffset;
-				int _110_ = (input[inputOffset] & 0xe0);
-				byte _XXXXXXXX_ = input[inputOffset + 1];
+				int highBits = (input[inputOffset] & 0xe0);
+				byte lowByte = input[inputOffset + 1];
 
 				// Truncate inputOffset to 2k alignment
 				int offsetAlign = (inputOffset & ~0x7ff);
 
-				int _pageAddr = (_110_ << 3) | (_XXXXXXXX_);
-				addr = (ushort)(offsetAlign + _pageAddr);
+				int pageAddr = (highBits << 3) | (lowByte);
+				addr = (ushort)(offsetAlign + pageAddr);
 
 				ret.Add(addr);
 			}
@@ -908,13 +908,13 @@ namespace IxneTec
 		private int[] Get8051ACallInstruction(ushort codeAddr)
 		{
 			// Example: 0x1320 keeps 0x320, giving bytes 0x71 and 0x20.
-			int invertedAddr = codeAddr & 0x07ff;
+			int pageAddr = codeAddr & 0x07ff;
 			return new int[]
 				{
 					// Address bits 10-8 become opcode bits 7-5
-					(byte)(((invertedAddr & 0x0700) >> 3) | 0x11),
+					(byte)(((pageAddr & 0x0700) >> 3) | 0x11),
 					// Remaining 8 LSB address values
-					(byte)(invertedAddr & 0xff)
+					(byte)(pageAddr & 0xff)
 				};
 		}
 
