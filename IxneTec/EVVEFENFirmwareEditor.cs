@@ -94,7 +94,7 @@ namespace IxneTec
 		// Setting the HorizontalActiveEnd updates 'HorizontalActive'
 		public int HorizontalActiveEnd
 		{
-			get { return (int)_timings.DH_ACT_END + 10; }
+			get { return _timings.DH_ACT_END + 10; }
 			set
 			{
 				if (value < 10)
@@ -112,7 +112,7 @@ namespace IxneTec
 		public int HorizontalTotal
 		{
 			// Stored value is 4 below the shown total, e.g. a stored 1340 reads as 1344.
-			get { return (int)_timings.DH_TOTAL + 4; }
+			get { return _timings.DH_TOTAL + 4; }
 			set
 			{
 				if (value < 4)
@@ -355,10 +355,7 @@ namespace IxneTec
 		public bool Load(byte[] input, Editor meta)
 		{
 			_file = input;
-			_meta = null;
-			
-			if (meta != null)
-				_meta = meta;
+			_meta = meta;
 
 			// VDIS Block is found by looking for the 8051 code block that writes these registers
 			if (!FindVdisBlock())
@@ -559,10 +556,8 @@ namespace IxneTec
 			// The address of the VDIS table sits big-endian 7 bytes into the matched subroutine.
 			setSubPageFunctionOffset += 0x07;
 			int vdisOffset = (_file[setSubPageFunctionOffset] << 8) | (_file[setSubPageFunctionOffset + 1]);
-			VdisBlock vdisBlock = GetVdisBlock(_file, vdisOffset);
-			
 			_vdisOffset = vdisOffset;
-			_timings = vdisBlock;
+			_timings = GetVdisBlock(_file, vdisOffset);
 
 			return true;
 		}
@@ -597,8 +592,7 @@ namespace IxneTec
 
 			_tconOffset = offset;
 			
-			TconBlock t = GetTconBlock(_file, offset);
-			_tcon = t;
+			_tcon = GetTconBlock(_file, offset);
 
 			return true;
 		}
@@ -912,9 +906,9 @@ namespace IxneTec
 			return new int[]
 				{
 					// Address bits 10-8 become opcode bits 7-5
-					(byte)(((pageAddr & 0x0700) >> 3) | 0x11),
+					((pageAddr & 0x0700) >> 3) | 0x11,
 					// Remaining 8 LSB address values
-					(byte)(pageAddr & 0xff)
+					pageAddr & 0xff
 				};
 		}
 
@@ -1115,7 +1109,7 @@ namespace IxneTec
 
 		private ushort Swap(ushort x)
 		{
-			return (ushort)((((ushort)(x & 0xff)) << 8) | ((x >> 8) & 0xff));
+			return (ushort)(((x & 0xff) << 8) | ((x >> 8) & 0xff));
 		}
 
 

@@ -176,7 +176,7 @@ namespace BelteLor.ISP
 
         public byte[] ReadEDID(bool b256)
         {
-            return ReadRegisters(RTD_EDID_ADDR, (byte)0, b256 ? 256 : 128);
+            return ReadRegisters(RTD_EDID_ADDR, 0, b256 ? 256 : 128);
         }
 
         protected byte RtdReadRegister(byte offset)

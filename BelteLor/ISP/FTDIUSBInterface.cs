@@ -290,8 +290,7 @@ namespace BelteLor.ISP
 					{
 						throw new FTDIException( ftStatus, "FTDIUSBInterface::GetFtdiChannelInfos I2C_GetChannelInfo" );
 					}
-					DeviceInfoNode deviceInfoNode = new DeviceInfoNode(chanInfo);
-					devInfos.Add( deviceInfoNode );
+					devInfos.Add( new DeviceInfoNode( chanInfo ) );
 				}
 				return devInfos;
 			}
@@ -334,7 +333,6 @@ namespace BelteLor.ISP
 		/// </summary>
 		private UInt32 GetActualClockSpeed( UInt32 clockRate, Boolean threePhaseClock, FtDeviceType deviceType )
 		{
-			Boolean lowClockSpec = true;
 			UInt32 divisor = clockRate;
 			UInt32 rawClock = UInt32.MaxValue;
 			switch( deviceType )
@@ -342,14 +340,12 @@ namespace BelteLor.ISP
 				case FtDeviceType.FT2232C:
 					rawClock = 6000000 / clockRate - 1;
 					divisor = 6000000 / (1 + rawClock);
-					lowClockSpec = false;
 					break;
 				case FtDeviceType.FT2232H:
 				case FtDeviceType.FT4232H:
 				case FtDeviceType.FT232H:
 				// Types without a case here, including unknown ones, take the high-speed path.
 				default:
-					lowClockSpec = true;
 					if( threePhaseClock )
 					{
 						clockRate = clockRate * 3 / 2;
