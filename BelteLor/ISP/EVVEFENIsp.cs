@@ -243,7 +243,7 @@ namespace BelteLor.ISP
         protected byte[] ReadRegisters(byte dev, int count)
         {
             // dev is shifted left and the read bit set, so callers pass the unshifted address.
-            byte devaddr = (byte)((dev << 1) | 0x1);
+            byte devaddr = (byte)((dev << 1) | RTD_I2C_READ);
             return _i2cInt.Read(devaddr, count);
         }
 

@@ -395,7 +395,7 @@ namespace BelteLor.ISP
 
         private void EnterIspMode()
         {
-            RtdWriteRegister(RTD_PROGRAM_INSTRUCTION, 0x80);
+            RtdWriteRegister(RTD_PROGRAM_INSTRUCTION, RTD_PGM_ISP_MODE);
 
             bool enteredIsp = false;
             // Polls at most ten times with about 1 ms sleeps before giving up.
